@@ -44,7 +44,7 @@ public static class WindowsIntegration
     }
 
     [SupportedOSPlatform("windows")]
-    public static void RegisterToastIdentity(string displayName, string? iconPath)
+    public static void RegisterToastIdentity(string displayName, string? iconPath = null)
     {
         using var key = Registry.CurrentUser.CreateSubKey(AumidKey)!;
         key.SetValue("DisplayName", displayName);
