@@ -35,11 +35,11 @@ public class BackendChecker : IBackendChecker
         GlobalVariables.BackendInactive = !await BackendIsActive();
     }
 
-    public Task<bool> BackendIsActive()
+    public async Task<bool> BackendIsActive()
     {
         try
         {
-            return GmlClientManager.CheckApiAsync(_manager.HostUri.ToString());
+            return await GmlClientManager.CheckApiAsync(_manager.HostUri.ToString());
         }
         catch (TaskCanceledException ex)
         {
@@ -47,13 +47,13 @@ public class BackendChecker : IBackendChecker
             // backend.
             SentrySdk.CaptureException(ex);
             Console.WriteLine(ex);
-            return Task.FromResult(false);
+            return false;
         }
         catch (HttpRequestException ex)
         {
             SentrySdk.CaptureException(ex);
             Console.WriteLine(ex);
-            return Task.FromResult(false);
+            return false;
         }
     }
 }

@@ -23,7 +23,7 @@ public class ResourceLocalizationService : ILocalizationService
     {
         // A null Resources.Culture makes ResourceManager use the current UI culture.
         return Resources.ResourceManager.GetString(
-            key: key,
+            name: key,
             culture: Resources.Culture);
     }
 }
