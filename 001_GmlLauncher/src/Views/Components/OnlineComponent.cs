@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Shapes;
+using Avalonia.Data;
 using Avalonia.Layout;
 
 namespace Gml.Launcher.Views.Components;
@@ -18,7 +19,7 @@ public class OnlineComponent : StackPanel
         dot.Bind(Shape.FillProperty, this.GetResourceObservable("OnlineColor"));
         var count = new TextBlock { FontWeight = Avalonia.Media.FontWeight.Bold };
         count.Bind(TextBlock.ForegroundProperty, this.GetResourceObservable("OnlineColor"));
-        count[!TextBlock.TextProperty] = this[!OnlineProperty];
+        count.Bind(TextBlock.TextProperty, new Binding(nameof(Online)) { Source = this });
         Children.Add(dot);
         Children.Add(count);
     }

@@ -1,6 +1,8 @@
 using System.Windows.Input;
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Data;
 using Avalonia.Layout;
 using Avalonia.Media;
 
@@ -28,7 +30,7 @@ public class ProgressBar : StackPanel
         Width = 520;
         HorizontalAlignment = HorizontalAlignment.Left;
         var bar = new Avalonia.Controls.ProgressBar { Height = 6, Maximum = 100 };
-        bar[!Avalonia.Controls.ProgressBar.ValueProperty] = this[!BarValueProperty];
+        bar.Bind(RangeBase.ValueProperty, new Binding(nameof(BarValue)) { Source = this, TargetNullValue = 0.0 });
         bar[!Avalonia.Controls.ProgressBar.IsIndeterminateProperty] = this[!IsIndeterminateProperty];
         var fileBar = new Avalonia.Controls.ProgressBar { Height = 2, Maximum = 100 };
         fileBar[!Avalonia.Controls.ProgressBar.ValueProperty] = this[!CurrentFileBarValueProperty];
