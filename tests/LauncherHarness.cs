@@ -24,7 +24,10 @@ public sealed class LauncherHarness
     private static readonly Lazy<string> Backend = new(StartBackend);
 
     public static AppBuilder BuildAvaloniaApp()
-        => AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions()).UseReactiveUI();
+        => AppBuilder.Configure<App>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false })
+            .WithInterFont().UseReactiveUI();
+
+    public static string BackendUrl => Backend.Value;
 
     public static string DataFolder { get; private set; } = "";
 
@@ -35,7 +38,7 @@ public sealed class LauncherHarness
     {
         DataFolder = Directory.CreateTempSubdirectory("launcher-tests").FullName;
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
-        Environment.SetEnvironmentVariable("ALDAVEL_BACKEND_URL", backendOnline ? Backend.Value : "http://127.0.0.1:1");
+        Environment.SetEnvironmentVariable("ALDAVEL_BACKEND_URL", backendOnline ? BackendUrl : "http://127.0.0.1:1");
         App.RegisterServices();
         var main = new MainWindowViewModel();
         Messages.Clear();

@@ -194,10 +194,15 @@ public class LauncherTests
     }
 
     [AvaloniaFact]
-    public async Task A_failing_backend_call_marks_the_backend_offline_and_disables_logout()
+    public async Task Backend_state_follows_the_checker_and_offline_disables_logout()
     {
-        var main = await StartAsync();
+        var main = await StartAsync(backendOnline: false);
+        Environment.SetEnvironmentVariable("ALDAVEL_BACKEND_URL", BackendUrl);
+        Gml.Launcher.App.RegisterServices();
+        await main.Router.NavigateAndReset.Execute(new LoginPageViewModel(main));
         var overview = await SignInAsync(main);
+        Assert.True(overview.BackendIsOnline);
+
         Environment.SetEnvironmentVariable("ALDAVEL_BACKEND_URL", "http://127.0.0.1:1");
         Gml.Launcher.App.RegisterServices();
 

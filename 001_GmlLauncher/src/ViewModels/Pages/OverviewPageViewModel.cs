@@ -114,6 +114,7 @@ public class OverviewPageViewModel : PageViewModelBase
     {
         try
         {
+            await RecheckBackendAsync();
             await Users.LoadAsync(_manager, User);
             NewsItems = await _manager.GetNewsAsync();
             BackendIsSupportsV2 = await _manager.GetApiVersionAsync() >= 2;
