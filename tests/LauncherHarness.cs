@@ -39,7 +39,7 @@ public sealed class LauncherHarness
         DataFolder = Directory.CreateTempSubdirectory("launcher-tests").FullName;
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
         Environment.SetEnvironmentVariable("ALDAVEL_BACKEND_URL", backendOnline ? BackendUrl : "http://127.0.0.1:1");
-        App.RegisterServices();
+        App.RegisterLocatorServices();
         var main = new MainWindowViewModel();
         Messages.Clear();
         main.Messages.Subscribe(Messages.Add);

@@ -198,13 +198,13 @@ public class LauncherTests
     {
         var main = await StartAsync(backendOnline: false);
         Environment.SetEnvironmentVariable("ALDAVEL_BACKEND_URL", BackendUrl);
-        Gml.Launcher.App.RegisterServices();
+        Gml.Launcher.App.RegisterLocatorServices();
         await main.Router.NavigateAndReset.Execute(new LoginPageViewModel(main));
         var overview = await SignInAsync(main);
         Assert.True(overview.BackendIsOnline);
 
         Environment.SetEnvironmentVariable("ALDAVEL_BACKEND_URL", "http://127.0.0.1:1");
-        Gml.Launcher.App.RegisterServices();
+        Gml.Launcher.App.RegisterLocatorServices();
 
         var offline = new OverviewPageViewModel(main, overview.User);
         await Until(() => !offline.BackendIsOnline);

@@ -24,7 +24,7 @@ public partial class App : Application
 
     public override void OnFrameworkInitializationCompleted()
     {
-        RegisterServices();
+        RegisterLocatorServices();
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
             desktop.MainWindow = new MainWindow { DataContext = new MainWindowViewModel() };
 
@@ -32,7 +32,7 @@ public partial class App : Application
     }
 
     /// <summary>The backend from ALDAVEL_BACKEND_URL; profiles live in the per-user folder beside the agent's.</summary>
-    public static void RegisterServices()
+    public static void RegisterLocatorServices()
     {
         var backend = Environment.GetEnvironmentVariable("ALDAVEL_BACKEND_URL") is { Length: > 0 } url
             ? url
