@@ -147,23 +147,30 @@ public class GmlClientManager : IGmlClientManager
     {
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);
         var temp = path + ".part";
-        using (var response = await _http.GetAsync(file.Url, HttpCompletionOption.ResponseHeadersRead, cancellationToken))
+        try
         {
-            response.EnsureSuccessStatusCode();
-            await using var source = await response.Content.ReadAsStreamAsync(cancellationToken);
-            await using var target = File.Create(temp);
-            var buffer = new byte[81920];
-            long bytes = 0;
-            int read;
-            while ((read = await source.ReadAsync(buffer, cancellationToken)) > 0)
+            using (var response = await _http.GetAsync(file.Url, HttpCompletionOption.ResponseHeadersRead, cancellationToken))
             {
-                await target.WriteAsync(buffer.AsMemory(0, read), cancellationToken);
-                report(bytes += read);
+                response.EnsureSuccessStatusCode();
+                await using var source = await response.Content.ReadAsStreamAsync(cancellationToken);
+                await using var target = File.Create(temp);
+                var buffer = new byte[81920];
+                long bytes = 0;
+                int read;
+                while ((read = await source.ReadAsync(buffer, cancellationToken)) > 0)
+                {
+                    await target.WriteAsync(buffer.AsMemory(0, read), cancellationToken);
+                    report(bytes += read);
+                }
             }
+            if (!IsIntact(temp, file))
+                throw new IOException($"{file.Path} arrived broken");
+            File.Move(temp, path, true);
         }
-        if (!IsIntact(temp, file))
-            throw new IOException($"{file.Path} arrived broken");
-        File.Move(temp, path, true);
+        finally
+        {
+            File.Delete(temp);
+        }
     }
 
     private sealed record HealthAnswer(int Version);
