@@ -1,5 +1,5 @@
 using System;
-using System.IO;
+using Aldavel.Agent.Core;
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
@@ -37,9 +37,7 @@ public partial class App : Application
         var backend = Environment.GetEnvironmentVariable("ALDAVEL_BACKEND_URL") is { Length: > 0 } url
             ? url
             : DefaultBackendUrl;
-        var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Aldavel");
-
-        Locator.CurrentMutable.RegisterConstant<IGmlClientManager>(new GmlClientManager(backend, folder));
+        Locator.CurrentMutable.RegisterConstant<IGmlClientManager>(new GmlClientManager(backend, AgentPaths.Directory));
         Locator.CurrentMutable.RegisterConstant<IBackendChecker>(new BackendChecker());
         Locator.CurrentMutable.RegisterConstant<ILocalizationService>(new ResourceLocalizationService());
         Locator.CurrentMutable.Register<IViewFor<LoginPageViewModel>>(() => new LoginPageView());
