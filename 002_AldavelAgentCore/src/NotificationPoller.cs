@@ -32,7 +32,7 @@ public sealed class NotificationPoller
     public async Task<TimeSpan> PollOnceAsync(CancellationToken cancellationToken)
     {
         if (!_settings().NotificationsEnabled)
-            return TimeSpan.FromSeconds(3600);
+            return TimeSpan.FromSeconds(MaxPollSeconds);
 
         var state = AgentStore.LoadState(_statePath);
         NotificationsResponse response;
